@@ -45,11 +45,11 @@ public class FBLeaderboadItemController : MonoBehaviour {
 		// The rank is zero-based, so rank 0 is shown as "1.".
 		rankLabel.text = (rank+1).ToString() + ".";
 		scoreLabel.text = leaderboardEntry.Score.ToString();
+		nameLabel.text = leaderboardEntry.LinkedFriendInfo.user_first_name + " " + leaderboardEntry.LinkedFriendInfo.user_last_name;
 		
 		Debug.Log("before photo " + leaderboardEntry.LinkedFriendInfo.user_id);
 		Debug.Log("userphoto: " + transform.Find("UserPhoto").ToString());
 		
-		// Only the photo is loaded; nameLabel is never set in this class.
 		StartCoroutine(LoadImage(leaderboardEntry.LinkedFriendInfo.user_id));
 	}
 	

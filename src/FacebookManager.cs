@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using CalnoTec;
 using Facebook.MiniJSON;
 using SimpleJSON;
 

@@ -142,6 +142,7 @@ public class StartSceneManager : MonoBehaviour
 		}
 		
 		SoundManager.PlaySound(SoundManager.SoundName.Button_Click_Sound);
+		Application.Quit();
 	}
 
 	public void CloseQuitDialog() 

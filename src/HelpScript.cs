@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class HelpScript : MonoBehaviour
+{
+	public void OpenHelpDialog ()
+	{
+		gameObject.SetActive (true);
+	}
+}

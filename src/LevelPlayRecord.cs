@@ -1,0 +1,6 @@
+public class LevelPlayRecord
+{
+	public int level;
+	public int score;
+	public int star;
+}
