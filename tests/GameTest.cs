@@ -25,6 +25,7 @@ public abstract class GameTest
 	{
 		Environment.SetEnvironmentVariable ("FB_GRAPH_FILE", null);
 		GameSetting.user_id = string.Empty;
+		ServerManager.error = string.Empty;
 		GameSetting.friendInfoList.Clear ();
 		GameSetting.records.Clear ();
 		GameSetting.owned_items.Clear ();
