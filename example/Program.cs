@@ -39,6 +39,7 @@ public static class Program
 			return string.Empty;
 		case "load":
 			Application.LoadLevel (words [1]);
+			Host.RunFrame ();
 			break;
 		case "key":
 			Input.HoldKey ((KeyCode)Enum.Parse (typeof(KeyCode), words [1]));

@@ -21,13 +21,17 @@ public class HeartTests : GameTest
 		Login ();
 		Clear ("1002");
 		Clear ("1003");
+		GameSetting.friendInfoList ["1002"].user_photo_texture = null;
 		Open (GameManager.LEVEL_SELECT_SCENE);
 		Program.Execute ("AskHeartDialog.ShowDialog");
 		Host.RunFrames (2);
 		Assert.True (GameManager.Instance.isDisableLevelSelect && AdManager.Instance.isBannerShown);
 		FacebookFriendItem[] rows = Named ("FriendGrid").transform.Cast<Transform> ().Select (t => t.GetComponent<FacebookFriendItem> ()).ToArray ();
 		Assert.Equal ("Bob Ray", rows [0].transform.Find ("user_info").GetComponent<UILabel> ().text);
-		Assert.Equal (50, rows [0].transform.Find ("user_icon").GetComponent<UITexture> ().mainTexture.width);
+		UITexture icon = rows [0].transform.Find ("user_icon").GetComponent<UITexture> ();
+		Assert.Equal (64, icon.mainTexture.width);
+		GameSetting.friendInfoList ["1002"].user_photo_texture = new Texture2D (50, 50);
+		Assert.Equal (50, icon.mainTexture.width);
 		Program.Execute ("CheckAllToggle");
 		Assert.True (rows.All (r => r.IsChecked ()));
 		rows [1].SetCheck (false);

@@ -85,6 +85,7 @@ public class StartSceneTests : GameTest
 		GameManager.Instance.isDisableLevelSelect = false;
 		GameManager.Instance.StartLoadingData ();
 		Program.Execute ("MusicMuteToggle");
+		Assert.True (Named ("LoadingScreen").activeSelf);
 		Assert.False (scene.musicMuteButton.value);
 		Assert.False (GameSetting.isMuteMusic);
 		scene.OnHelpDialog ();

@@ -113,7 +113,7 @@ public static class GameServer
 			return new JsonArray (messages.Where (m => (string)m ["to"] == (string)data ["id"])
 				.Select (m => (JsonNode)new JsonObject { ["id"] = m ["id"].DeepClone (), ["type"] = m ["type"].DeepClone (), ["from_id"] = m ["from_id"].DeepClone (), ["count"] = m ["count"].DeepClone (), ["text"] = m ["text"].DeepClone () }).ToArray ());
 		if (type == "msg_remove") {
-			int removed = messages.RemoveAll (m => (string)m ["id"] == (string)data ["msg_id"] && (string)m ["to"] == (string)data ["id"]);
+			int removed = messages.RemoveAll (m => (string)m ["id"] == (string)data ["msg_id"]);
 			return new JsonObject { ["removed"] = removed };
 		}
 		if (type != "heartsend" && type != "heartrequest")
