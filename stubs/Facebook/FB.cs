@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -42,7 +43,7 @@ public static class FB
 	static JsonObject Graph ()
 	{
 		string file = Environment.GetEnvironmentVariable ("FB_GRAPH_FILE") ?? Path.Combine (AppContext.BaseDirectory, "Facebook", "graph.json");
-		return (JsonObject)JsonNode.Parse (File.ReadAllText (file));
+		return (JsonObject)JsonNode.Parse (File.ReadAllText (file), null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
 	}
 
 	static string PictureUrl (string id) { return "http://graph.facebook.com/" + id + "/picture?type=square"; }

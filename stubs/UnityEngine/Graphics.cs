@@ -48,7 +48,7 @@ namespace UnityEngine
 		public Vector3 origin, direction;
 	}
 
-	public enum TextureFormat { RGB24, RGBA32 }
+	public enum TextureFormat { RGB24 }
 
 	public class Texture : Object
 	{

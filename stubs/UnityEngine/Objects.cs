@@ -23,7 +23,6 @@ namespace UnityEngine
 			return aNull && bNull || !aNull && !bNull && ReferenceEquals (a, b);
 		}
 		public static bool operator != (Object a, Object b) { return !(a == b); }
-		public static implicit operator bool (Object o) { return o != null; }
 
 		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation)
 		{
@@ -117,8 +116,6 @@ namespace UnityEngine
 			get { return parent == null ? localPosition : parent.position + localPosition; }
 			set { localPosition = parent == null ? value : value - parent.position; }
 		}
-
-		public int childCount { get { return children.Count; } }
 
 		// A direct child by name, like Unity's Find without a path.
 		public Transform Find (string childName) { return children.FirstOrDefault (c => c.gameObject.name == childName); }

@@ -11,19 +11,17 @@ namespace UnityEngine
 	{
 		public static float time { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float deltaTime { get; private set; }
 		public static float timeScale = 1;
 
-		internal static void Reset () { time = realtimeSinceStartup = deltaTime = 0; timeScale = 1; }
+		internal static void Reset () { time = realtimeSinceStartup = 0; timeScale = 1; }
 		internal static void Advance (float step)
 		{
-			deltaTime = step * timeScale;
-			time += deltaTime;
+			time += step * timeScale;
 			realtimeSinceStartup += step;
 		}
 	}
 
-	public enum KeyCode { None, Escape, Return, Space }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
@@ -62,7 +60,7 @@ namespace UnityEngine
 		public const int NeverSleep = -1;
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, LandscapeLeft }
+	public enum ScreenOrientation { Unknown, Portrait }
 
 	public static class Screen
 	{
