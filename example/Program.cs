@@ -78,7 +78,8 @@ public static class Program
 			return "No " + words [0] + " taking " + (words.Length - 1) + " argument(s)";
 		object[] args = method.GetParameters ().Select ((p, i) => p.ParameterType.IsEnum ? Enum.Parse (p.ParameterType, words [i + 1])
 			: Convert.ChangeType (words [i + 1], p.ParameterType, CultureInfo.InvariantCulture)).ToArray ();
-		Host.SendMessage (component, parts [1], args);
+		if (Host.SendMessage (component, parts [1], args) is System.Collections.IEnumerator routine)
+			((MonoBehaviour) component).StartCoroutine (routine);
 		return null;
 	}
 
