@@ -85,9 +85,10 @@ public class AskHeartDialog : MonoBehaviour
 				friendIds.Add (friendInfo.user_id);
 			}
 		}
-		StartCoroutine (Singleton<FacebookManager>.Instance.SendHeartRequest (friendIds.ToArray ()));
+		Singleton<FacebookManager>.Instance.StartCoroutine (Singleton<FacebookManager>.Instance.SendHeartRequest (friendIds.ToArray ()));
 		
-		// Starts the hide animation right away, without waiting for the request to finish.
+		// Starts the hide animation right away; the request runs on FacebookManager, so deactivating
+		// this dialog does not stop it.
 		HideDialog ();
 	}
 	

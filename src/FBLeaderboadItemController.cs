@@ -80,5 +80,6 @@ public class FBLeaderboadItemController : MonoBehaviour {
 		// Moves the photo by -0.05 on both world axes each time an image loads, so loading again
 		// shifts it further.
 		go.transform.position = new Vector3(go.transform.position.x + deltaX, go.transform.position.y + deltaY, go.transform.position.z);
+		www.Dispose();
 	}
 }

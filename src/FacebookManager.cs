@@ -585,8 +585,8 @@ public class FacebookManager : Singleton<FacebookManager>
 		if (friendIds.Length > 0) {
 			friend_list = friend_list.Substring (0, friend_list.Length - 1);
 			
-			DirectRequestTitle = "Please give me heart!";
-			DirectRequestMessage = "Now, I want you to give me heart.";
+			DirectRequestTitle = "I sent you a heart!";
+			DirectRequestMessage = "Here is a heart for you.";
 			DirectRequestTo = friend_list;
 			
 			CallAppRequestAsDirectRequest (SendHeartFBCallback);
@@ -659,10 +659,11 @@ public class FacebookManager : Singleton<FacebookManager>
 		tex.ReadPixels (new Rect (0, 0, width, height), 0, 0);
 		tex.Apply ();
 		byte[] screenshot = tex.EncodeToPNG();
+		Destroy (tex);
 		
 		var wwwForm = new WWWForm ();
 		wwwForm.AddBinaryData ("image", screenshot, "screenshare.png");
-		wwwForm.AddField (title, message);
+		wwwForm.AddField ("message", message);
 
 		FB.API ("me/photos", Facebook.HttpMethod.POST, TakeScreenshotCallback, wwwForm);
 	}
@@ -695,7 +696,8 @@ public class FacebookManager : Singleton<FacebookManager>
 				}
 				
 				if (!string.IsNullOrEmpty (ServerManager.error)) {
-					yield break;
+					yield return new WaitForSeconds (120.0f);
+					continue;
 				}
 
 				// remove the received messages from the server

@@ -180,9 +180,8 @@ public class StartSceneManager : MonoBehaviour
 	// When press exit key
     public void CheckPressExitGameButton()
     {
-        // GetKey is true on every frame the key is held, so OnExitGame runs, click sound included,
-        // on each of those frames.
-        if (Input.GetKey(KeyCode.Escape))
+        // GetKeyDown is true only on the frame the key goes down, so one press opens the dialog once.
+        if (Input.GetKeyDown(KeyCode.Escape))
         {
             OnExitGame();
         }
@@ -262,9 +261,9 @@ public class StartSceneManager : MonoBehaviour
 		{
 			loginScreen.gameObject.SetActive(true);
 			SoundManager.PlaySound(SoundManager.SoundName.Button_Click_Sound);
-			Singleton<GameManager>.Instance.isDisableLevelSelect = false;
 			Singleton<GameManager>.Instance.OnPlayGame();
 		}
+		Singleton<GameManager>.Instance.isDisableLevelSelect = false;
 	}
 	
 	public void OnConnectFacebook()

@@ -12,6 +12,8 @@ public abstract class GameTest
 {
 	static readonly string serverUrl;
 	protected readonly string prefsFile = Path.Combine (Path.GetTempPath (), Guid.NewGuid () + ".json");
+	// What the scripts and the stand-ins log during the test.
+	protected readonly StringWriter log = new StringWriter ();
 
 	static GameTest ()
 	{
@@ -23,6 +25,7 @@ public abstract class GameTest
 
 	protected GameTest ()
 	{
+		Console.SetOut (log);
 		Environment.SetEnvironmentVariable ("FB_GRAPH_FILE", null);
 		GameSetting.user_id = string.Empty;
 		ServerManager.error = string.Empty;

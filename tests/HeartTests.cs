@@ -45,6 +45,21 @@ public class HeartTests : GameTest
 	}
 
 	[Fact]
+	public void TheRequestStillGoesOutWhenTheDialogClosesBeforeTheAnswer ()
+	{
+		Login ();
+		Open (GameManager.LEVEL_SELECT_SCENE);
+		Program.Execute ("AskHeartDialog.ShowDialog");
+		Host.RunFrames (2);
+		Program.Execute ("CheckAllToggle");
+		// As when the server answers after the dialog's 0.7 s close animation has deactivated it.
+		Find<AskHeartDialog> ().Send ();
+		Named ("AskHeartDialog").SetActive (false);
+		Host.RunFrames (2);
+		Assert.Contains ("app request \"Please give me heart!\" to [\"1002\",\"1003\"]", log.ToString ());
+	}
+
+	[Fact]
 	public void SendWithNoneCheckedSendsNothing ()
 	{
 		Login ();
@@ -97,6 +112,7 @@ public class HeartTests : GameTest
 		Assert.Equal (4, GameSetting.heart);
 		Assert.Equal (0, FacebookManager.Instance.GetMailCount ());
 		Assert.Contains ("\"type\":\"heartsend\"", Messages ("1002"));
+		Assert.Contains ("app request \"I sent you a heart!\" to [\"1002\"]", log.ToString ());
 		Assert.False (Named ("InboxDialog").activeSelf);
 	}
 

@@ -56,6 +56,7 @@ public class StartSceneTests : GameTest
 		scene.OnPlay ();
 		Host.RunFrame ();
 		Assert.Equal (Scenes.Start, Host.sceneName);
+		Assert.False (GameManager.Instance.isDisableLevelSelect);
 	}
 
 	[Fact]

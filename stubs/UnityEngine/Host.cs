@@ -122,7 +122,11 @@ namespace UnityEngine
 				return;
 			GameObject go = obj as GameObject;
 			if (go == null) {
-				Component c = (Component)obj;
+				Component c = obj as Component;
+				if (c == null) {
+					obj.destroyed = true;
+					return;
+				}
 				SendMessage (c, "OnDestroy");
 				c.gameObject.components.Remove (c);
 				c.destroyed = true;

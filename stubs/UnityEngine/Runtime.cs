@@ -29,11 +29,11 @@ namespace UnityEngine
 		static bool mouseDown, mouseUp;
 		public static Vector3 mousePosition;
 
-		public static bool GetKey (KeyCode key) { return keys.Contains (key); }
+		public static bool GetKeyDown (KeyCode key) { return keys.Contains (key); }
 		public static bool GetMouseButtonDown (int button) { return button == 0 && mouseDown; }
 		public static bool GetMouseButtonUp (int button) { return button == 0 && mouseUp; }
 
-		// Host API: a key held for the next frame, a mouse press or release during the next frame.
+		// Host API: a key pressed during the next frame, a mouse press or release during the next frame.
 		public static void HoldKey (KeyCode key) { keys.Add (key); }
 		public static void PressMouse (Vector3 position) { mousePosition = position; mouseDown = true; }
 		public static void ReleaseMouse () { mouseUp = true; }

@@ -28,7 +28,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		public string url { get; private set; }
 		public byte[] bytes { get; private set; }
@@ -38,6 +38,8 @@ namespace UnityEngine
 		public Texture2D texture { get { return Texture2D.FromPng (bytes); } }
 
 		public WWW (string url) : this (url, null) { }
+
+		public void Dispose () { bytes = null; }
 
 		public WWW (string url, WWWForm form)
 		{
