@@ -24,7 +24,7 @@ public class AskHeartDialog : MonoBehaviour
 	public void ShowDialog ()
 	{
 		Debug.Log ("askhearthdialog show dialog");
-		// Level selection stays blocked until HideHialogProcess clears the flag.
+		// Level selection stays blocked until HideDialogProcess clears the flag.
 		Singleton<GameManager>.Instance.isDisableLevelSelect = true;
 		Singleton<AdManager>.Instance.ShowBannerAds (AdManager.BannerPosition.BOTTOM);
 		this.gameObject.SetActive (true);
@@ -38,8 +38,8 @@ public class AskHeartDialog : MonoBehaviour
 	IEnumerator ConstructFriendList ()
 	{
 		yield return null;
-		foreach (Transform frinedItemTrans in FriendListGrid.transform) {
-			DestroyObject (frinedItemTrans.gameObject);
+		foreach (Transform friendItemTrans in FriendListGrid.transform) {
+			DestroyObject (friendItemTrans.gameObject);
 		}
 		yield return null;
 		foreach (KeyValuePair<string, FriendInfo> friendEntry in GameSetting.friendInfoList) {
@@ -94,10 +94,10 @@ public class AskHeartDialog : MonoBehaviour
 	
 	public void HideDialog ()
 	{
-		StartCoroutine (HideHialogProcess ());
+		StartCoroutine (HideDialogProcess ());
 	}
 	
-	IEnumerator HideHialogProcess ()
+	IEnumerator HideDialogProcess ()
 	{
 		DialogPanelAnim.CrossFade ("AskFriendDisappear", 0);
 		// The 0.7 second wait leaves time for the disappear animation to play before the dialog is

@@ -255,16 +255,16 @@ public class FacebookManager : Singleton<FacebookManager>
 		Debug.Log ("friends stored: " + json);
 		JSONNode result = JSON.Parse (json);
 
-		string indentifierString = string.Empty;
+		string identifierString = string.Empty;
 		
 		for (int i = 0; i < result.Count; i++) {
 			JSONNode friend = result [i];
-			indentifierString = indentifierString + (string)friend ["id"] + ",";
+			identifierString = identifierString + (string)friend ["id"] + ",";
 		}
-		if (indentifierString.Length > 0) {
-			indentifierString = indentifierString.Substring (0, indentifierString.Length - 1);
+		if (identifierString.Length > 0) {
+			identifierString = identifierString.Substring (0, identifierString.Length - 1);
 		}
-		string requestString = Values.URL_SCORE_FRIENDS + indentifierString;
+		string requestString = Values.URL_SCORE_FRIENDS + identifierString;
 		Debug.Log ("sending get friends" + requestString);
 		WWW www = new WWW (requestString);
 		Debug.Log (www.url);
@@ -1348,14 +1348,14 @@ public class FacebookManager : Singleton<FacebookManager>
 
 	public void PushHeartReceivedMail (string from, int count, string text)
 	{
-		GameMail heartReceiveddMail = new GameMail ();
-		heartReceiveddMail.type = GameMail.MailType.send_heart;
-		heartReceiveddMail.to = GameSetting.user_id;
-		heartReceiveddMail.from = from;
-		heartReceiveddMail.count = count;
-		heartReceiveddMail.text = text;
+		GameMail heartReceivedMail = new GameMail ();
+		heartReceivedMail.type = GameMail.MailType.send_heart;
+		heartReceivedMail.to = GameSetting.user_id;
+		heartReceivedMail.from = from;
+		heartReceivedMail.count = count;
+		heartReceivedMail.text = text;
 		
-		this.PushMail (heartReceiveddMail);
+		this.PushMail (heartReceivedMail);
 		GameManager.Instance.SaveInBox ();
 	}
 

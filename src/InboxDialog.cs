@@ -125,10 +125,10 @@ public class InboxDialog : MonoBehaviour {
 	
 	public void HideDialog()
 	{
-		StartCoroutine(HideHialogProcess()	);
+		StartCoroutine(HideDialogProcess()	);
 	}
 	
-	IEnumerator HideHialogProcess()
+	IEnumerator HideDialogProcess()
 	{
 		// Same timing as AskHeartDialog: the 0.7 second wait lets the animation finish before the
 		// dialog is deactivated.
