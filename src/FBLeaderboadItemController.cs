@@ -61,7 +61,6 @@ public class FBLeaderboadItemController : MonoBehaviour {
 		
 		// The photo child must be named "UserPhoto" and carry a SpriteRenderer.
 		GameObject go = transform.Find("UserPhoto").gameObject;
-		float imageSize = Screen.width / 20;
 		Debug.Log("pos: " + go.transform.position.ToString());
 		
 		float deltaX = -0.05f;

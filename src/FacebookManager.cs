@@ -187,7 +187,6 @@ public class FacebookManager : Singleton<FacebookManager>
 		Debug.Log ("----------- get friend's information from my server. --- " + GameSetting.friendInfoList.Count);
 		List<object> node = new List<object> ();
 		foreach (var entry in GameSetting.friendInfoList) {
-			FriendInfo friendInfo = entry.Value;
 			Dictionary<string, object> array_item = new Dictionary<string, object> ();
 			array_item.Add ("id", entry.Key);
 			node.Add (array_item);
@@ -319,8 +318,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		List<object> friendList = DeserializeJSONFriends (response);
 		GameSetting.friendInfoList.Clear ();
 		foreach (object friendObject in friendList) {
-			Dictionary<string, object> friendProfile = friendObject as Dictionary<string, object>;
-			FriendInfo friendInfo = GetFriendProfileInfo (friendProfile);
+			FriendInfo friendInfo = GetFriendProfileInfo (friendObject);
 			GameSetting.friendInfoList.Add (friendInfo.user_id, friendInfo);
 			
 			// Load friend's photo.
@@ -1050,7 +1048,6 @@ public class FacebookManager : Singleton<FacebookManager>
 	public void ServerLoginCallback (string result)
 	{
 		int max_level = 0;
-		int played_level = 0;
        
 		if (result == string.Empty) {
 			isWaitingFlags ["login_myserver"] = false;

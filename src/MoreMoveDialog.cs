@@ -90,7 +90,7 @@ public class MoreMoveDialog : MonoBehaviour
         for (int i=0;i<formSettings.Count ; i++)
         {
             JSONNode node = formSettings[i];
-            string name = (string) node["name"];
+            string name = node["name"];
             if(name == "unityads")
             {
                 showUnityAds();
