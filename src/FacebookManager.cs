@@ -402,10 +402,10 @@ public class FacebookManager : Singleton<FacebookManager>
 				Util.LogError (e.ToString ());
 			}
  
-			System.DateTime t2 = System.DateTime.Now;
-			double value2 = (t2 - GameSetting.lastBragTime).TotalMilliseconds;
+			System.DateTime now = System.DateTime.Now;
+			double elapsedMilliseconds = (now - GameSetting.lastBragTime).TotalMilliseconds;
 
-			if (value2 >= GameManager.BRAG_INTERVAL) {
+			if (elapsedMilliseconds >= GameManager.BRAG_INTERVAL) {
 				shouldShow = true;
 			}
 		}
@@ -451,9 +451,9 @@ public class FacebookManager : Singleton<FacebookManager>
 				Util.LogError (e.ToString ());
 			}
 			
-			System.DateTime t2 = System.DateTime.Now;
-			double value2 = (t2 - GameSetting.lastInvitePopupTime).TotalMilliseconds;
-			if (value2 >= GameManager.INVITE_INTERVAL) {
+			System.DateTime now = System.DateTime.Now;
+			double elapsedMilliseconds = (now - GameSetting.lastInvitePopupTime).TotalMilliseconds;
+			if (elapsedMilliseconds >= GameManager.INVITE_INTERVAL) {
 				shouldShow = true;
 			}
 		}
@@ -528,7 +528,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		
 		StartCoroutine (ServerManager.Instance.SendMessage (GameMail.MailTypeToString (tmpMail.type), tmpMail.from, friendIds, tmpMail.count, tmpMail.text, SendHeartRequestServerCallback));
 
-		// waitting for callback
+		// waiting for callback
 		while (isWaitingFlags["wait_server_send"]==true) {
 			yield return null;
 		}
@@ -702,7 +702,7 @@ public class FacebookManager : Singleton<FacebookManager>
 				for (int i=0; i<messageIds.Count; i++) {
 					isWaitingFlags ["inbox_msg_remove"] = true;
 					Util.Log ("Sending message = " + messageIds [i]);
-					yield return StartCoroutine (ServerManager.Instance.MessageRemove (FB.UserId, messageIds [i], OnMessageRemoveRoutine));
+					yield return StartCoroutine (ServerManager.Instance.MessageRemove (FB.UserId, messageIds [i], OnMessageRemoveCallback));
 				}
 				messageIds.Clear ();
 			}
@@ -710,7 +710,7 @@ public class FacebookManager : Singleton<FacebookManager>
 		}
 	}
 	
-	void OnMessageRemoveRoutine (string result)
+	void OnMessageRemoveCallback (string result)
 	{
 		Util.Log (result);
 		isWaitingFlags ["inbox_msg_remove"] = false;
@@ -833,10 +833,10 @@ public class FacebookManager : Singleton<FacebookManager>
 	public static string DeserializePictureURLObject (object pictureObj)
 	{
 		object data = ((Dictionary<string, object>)pictureObj) ["data"];
-		object urlH = null;
+		object url = null;
 		
-		if (((Dictionary<string, object>)data).TryGetValue ("url", out urlH)) {
-			return (string)urlH;
+		if (((Dictionary<string, object>)data).TryGetValue ("url", out url)) {
+			return (string)url;
 		}
 		return null;
 	}
@@ -916,7 +916,7 @@ public class FacebookManager : Singleton<FacebookManager>
 	}
 	
 	/// <summary>
-	/// Server Request Routin
+	/// Server Request Routine
 	/// </summary>
 	private string CreateLoginRegisterJsonData ()
 	{
@@ -934,7 +934,7 @@ public class FacebookManager : Singleton<FacebookManager>
 			/// max_level
 			json_node.Add ("max_level", GameSetting.maxLevel);
 			
-			/// recods
+			/// records
 			List<object> records = new List<object> ();
 			for (int lvl = 1; lvl <= GameSetting.maxLevel; lvl++) {
 				LevelPlayRecord record = GameSetting.GetRecordedData (lvl);
@@ -988,10 +988,10 @@ public class FacebookManager : Singleton<FacebookManager>
 			/// achieve
 			List<object> achievement = new List<object> ();
 			for (int i=0; i<10; i++) {
-				Dictionary<string, object> achive_node = new Dictionary<string, object> ();
-				achive_node.Add ("achievement", i.ToString ());
-				achive_node.Add ("status", "1");
-				achievement.Add (achive_node);
+				Dictionary<string, object> achieve_node = new Dictionary<string, object> ();
+				achieve_node.Add ("achievement", i.ToString ());
+				achieve_node.Add ("status", "1");
+				achievement.Add (achieve_node);
 			}
 			json_node.Add ("achieve", achievement);
 		}

@@ -85,11 +85,11 @@ public class MoreMoveDialog : MonoBehaviour
 
         Debug.Log("SDKs downloaded: " + strSDKs);
 
-        JSONNode formSettings = JSON.Parse(strSDKs);
+        JSONNode sdkList = JSON.Parse(strSDKs);
 
-        for (int i=0;i<formSettings.Count ; i++)
+        for (int i=0;i<sdkList.Count ; i++)
         {
-            JSONNode node = formSettings[i];
+            JSONNode node = sdkList[i];
             string name = node["name"];
             if(name == "unityads")
             {

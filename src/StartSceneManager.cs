@@ -38,7 +38,7 @@ public class StartSceneManager : MonoBehaviour
 		//----------------- Facebook initializer
 		Singleton<FacebookManager>.Instance.OnInit();
 		
-		//----------------- initailize AdManager
+		//----------------- initialize AdManager
 		Singleton<AdManager>.Instance.Init();
 		
 		//----------------- Update2DCamera
