@@ -920,8 +920,6 @@ public class FacebookManager : Singleton<FacebookManager>
 	/// </summary>
 	private string CreateLoginRegisterJsonData ()
 	{
-		string result = string.Empty;
-		
 		/// root
 		Dictionary<string, object> json_node = new Dictionary<string, object> ();
 		{
@@ -996,9 +994,7 @@ public class FacebookManager : Singleton<FacebookManager>
 			json_node.Add ("achieve", achievement);
 		}
 		// convert to json string.
-		result = Json.Serialize (json_node);
-
-		return result;
+		return Json.Serialize (json_node);
 	}
 
 	void getScores ()
@@ -1180,8 +1176,6 @@ public class FacebookManager : Singleton<FacebookManager>
 
 	public string CreateUpdateItemJsonData ()
 	{
-		string result = string.Empty;
-		
 		/// root
 		Dictionary<string, object> json_node = new Dictionary<string, object> ();
 		{
@@ -1217,9 +1211,7 @@ public class FacebookManager : Singleton<FacebookManager>
 			json_node.Add ("inven", inven);
 		}
 		// convert to json string.
-		result = Json.Serialize (json_node);
-		
-		return result;
+		return Json.Serialize (json_node);
 	}
 
 	void CallAppRequestAsFriendSelector (Facebook.FacebookDelegate callback)
@@ -1229,7 +1221,7 @@ public class FacebookManager : Singleton<FacebookManager>
 			try {
 				maxRecipients = int.Parse (FriendSelectorMax);
 			} catch (Exception e) {
-				Util.Log (e.Message.ToString ());
+				Util.Log (e.Message);
 			}
 		}
 		

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Facebook;
+using Facebook.MiniJSON;
 
 /// <summary>
 /// Posts form requests to a single endpoint, where the "type" field selects the operation and
@@ -50,7 +50,7 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						// The callback always runs exactly once; an empty string means the
 						// transport failed, though a server reply can also be empty, so an empty
 						// result alone does not prove an error.
@@ -58,7 +58,7 @@ public class ServerManager : Singleton<ServerManager>
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 		#endregion
@@ -77,12 +77,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 	
@@ -138,12 +138,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 	
@@ -159,12 +159,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 
@@ -184,12 +184,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 				
@@ -204,12 +204,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 	
@@ -223,8 +223,6 @@ public class ServerManager : Singleton<ServerManager>
 		/// </summary>
 		public IEnumerator SendMessage (string type, string from_id, string[] to_ids, int count, string text, ServerManagerDelegate callback)
 		{
-				string jsonData = string.Empty;
-		
 				Dictionary<string,object> node = new Dictionary<string, object> ();
 		
 				node.Add ("type", type);
@@ -242,7 +240,7 @@ public class ServerManager : Singleton<ServerManager>
 				node.Add ("count", count);
 				node.Add ("text", text);
 		
-				jsonData = global::Facebook.MiniJSON.Json.Serialize (node);
+				string jsonData = Json.Serialize (node);
 				
 				WWWForm form = new WWWForm ();
 				// Sending, checking and removing messages all share the "Message" operation and
@@ -255,12 +253,12 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 	
@@ -270,13 +268,13 @@ public class ServerManager : Singleton<ServerManager>
 				node.Add ("type", "msg_check");
 				node.Add ("id", my_id);
 		
-				string jsonData = global::Facebook.MiniJSON.Json.Serialize (node);
+				string jsonData = Json.Serialize (node);
 		
 				WWWForm form = new WWWForm ();
 				form.AddField ("type", "Message");
 				form.AddField ("data", jsonData);
 		
-				Util.Log (jsonData.ToString ());
+				Util.Log (jsonData);
 		
 				WWW www = new WWW (server_url, form);
 				yield return www;
@@ -285,7 +283,7 @@ public class ServerManager : Singleton<ServerManager>
 				if (string.IsNullOrEmpty (www.error) == false) {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 						yield break;
 				}
 				error = string.Empty;
@@ -300,25 +298,25 @@ public class ServerManager : Singleton<ServerManager>
 				node.Add ("id", my_id);
 				node.Add ("msg_id", message_id);
 		
-				string jsonData = global::Facebook.MiniJSON.Json.Serialize (node);
+				string jsonData = Json.Serialize (node);
 		
 				WWWForm form = new WWWForm ();
 				form.AddField ("type", "Message");
 				form.AddField ("data", jsonData);
 		
-				Util.Log (jsonData.ToString ());
+				Util.Log (jsonData);
 		
 				WWW www = new WWW (server_url, form);
 				yield return www;
 				if (string.IsNullOrEmpty (www.error)) {
 						string result = www.text;
 						error = string.Empty;
-						Util.Log (result.ToString ());
+						Util.Log (result);
 						callback (result);
 				} else {
 						error = www.error;
 						callback (string.Empty);
-						Util.Log (error.ToString ());
+						Util.Log (error);
 				}		
 		}
 	
