@@ -36,11 +36,11 @@ public class ScoresController : MonoBehaviour
 		if (www.error == null) {
 			Debug.Log ("scores: " + www.text);
 
-			SimpleJSON.JSONNode scores = SimpleJSON.JSON.Parse (www.text);
+			JSONNode scores = JSON.Parse (www.text);
 			string prefix = Singleton<GameManager>.Instance.GetPrefixeString ();
 			for (int i = 0; i < scores.Count; i++) {
 				LevelPlayRecord record = new LevelPlayRecord ();
-				SimpleJSON.JSONNode score = scores [i];
+				JSONNode score = scores [i];
 				record.score = score ["score"].AsInt;
 				record.star = score ["stars"].AsInt;
 				record.level = score ["level"].AsInt;

@@ -67,7 +67,7 @@ public class ServerManager : Singleton<ServerManager>
 	
 		public IEnumerator UpdateUserInfo (string jsonData, ServerManagerDelegate callback)
 		{
-				UnityEngine.Debug.Log ("UpdateUserInfo  ");
+				Debug.Log ("UpdateUserInfo  ");
 				WWWForm form = new WWWForm ();
 				form.AddField ("type", "UpdateUserInfo");
 				form.AddField ("data", jsonData);
